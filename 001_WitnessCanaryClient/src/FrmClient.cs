@@ -316,9 +316,9 @@ namespace Witness.Canary.Client
 
         private void PluginConnectionStateChangedHandler(object sender, OnConnectionStateChangeEventArgs e)
         {
-            // Any state other than Closed counts as connected for the buttons, so Connect stays
-            // disabled while a connection is in progress.
-            var connectState = e.State == ConnectionState.Closed;
+            // Any state other than Disconnected counts as connected for the buttons, so Connect
+            // stays disabled while a connection is in progress.
+            var connectState = e.State == ConnectionState.Disconnected;
             var disconnectState = !connectState;
 
             // The event may be raised on a plugin thread, so control updates are posted to the UI

@@ -11,6 +11,7 @@ using Witness.Framework.Core.Network;
 using Witness.Framework.Core.Utility;
 using Witness.Framework.Interfaces.Enums;
 using Witness.Plugin.ICD002Interface;
+using ICD002 = Witness.Plugin.ICD002Interface.ICD002;
 
 namespace Witness.Plugin.ICD002Client
 {

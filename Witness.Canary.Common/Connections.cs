@@ -1,0 +1,117 @@
+using System;
+using System.Text;
+using System.Threading;
+using Witness.Framework.Common;
+using Witness.Framework.Common.Events;
+
+namespace Witness.Canary.Common.Connections
+{
+    public interface ISerialInterface
+    {
+        /// <summary>Each message received, ending in its '$'.</summary>
+        event EventHandler<OnTextEventArgs> NewMessage;
+        event EventHandler<OnExceptionEventArgs> OnIOError;
+        bool Connect();
+        void Disconnect();
+        bool SendMessage(string text);
+    }
+
+    /// <summary>
+    /// Text messages over a serial port, each ending in '$'. The port is read on a thread of its
+    /// own, as Mono raises no DataReceived.
+    /// </summary>
+    public class SerialInterface : ISerialInterface
+    {
+        private const char MessageEnd = '$';
+        private readonly SerialComms _port;
+        private volatile bool _reading;
+
+        public SerialInterface(SerialComms port)
+        {
+            _port = port;
+        }
+
+        public event EventHandler<OnTextEventArgs> NewMessage;
+        public event EventHandler<OnExceptionEventArgs> OnIOError;
+
+        public bool Connect()
+        {
+            try
+            {
+                _port.ReadTimeout = 500;
+                _port.Open();
+            }
+            catch (Exception ex)
+            {
+                RaiseIOError(ex);
+                return false;
+            }
+            _reading = true;
+            new Thread(ReadPort) { IsBackground = true, Name = "ReadSerialData" }.Start();
+            return true;
+        }
+
+        public void Disconnect()
+        {
+            _reading = false;
+            try
+            {
+                if (_port.IsOpen) _port.Close();
+            }
+            catch (Exception ex)
+            {
+                RaiseIOError(ex);
+            }
+        }
+
+        public bool SendMessage(string text)
+        {
+            try
+            {
+                _port.Write(text);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                RaiseIOError(ex);
+                return false;
+            }
+        }
+
+        private void ReadPort()
+        {
+            var received = new StringBuilder();
+            var chars = new char[256];
+            while (_reading)
+            {
+                try
+                {
+                    received.Append(chars, 0, _port.Read(chars, 0, chars.Length));
+                }
+                catch (TimeoutException)
+                {
+                    continue;
+                }
+                catch (Exception ex)
+                {
+                    // Closing the port in Disconnect ends a waiting read; that is not an error.
+                    if (_reading) RaiseIOError(ex);
+                    break;
+                }
+
+                int end;
+                while ((end = received.ToString().IndexOf(MessageEnd)) >= 0)
+                {
+                    var message = received.ToString(0, end + 1);
+                    received.Remove(0, end + 1);
+                    NewMessage?.Invoke(this, new OnTextEventArgs(message));
+                }
+            }
+        }
+
+        private void RaiseIOError(Exception ex)
+        {
+            OnIOError?.Invoke(this, new OnExceptionEventArgs(ex.Message));
+        }
+    }
+}
