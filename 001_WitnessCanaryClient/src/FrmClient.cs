@@ -154,14 +154,14 @@ namespace Witness.Canary.Client
             var combinedMsg = level + ":\t" + msg;
 
             // Clear log if it gets too long, for performance reasons.
-            var currentLength = RtfLog.TextLength;
             // The box is reset when either bound would be exceeded: 6000 lines, or the text plus
             // the new entry passing MaxLength. Older entries are dropped all at once rather than
             // trimmed.
-            if (RtfLog.Lines.Length >= MaxLogLines || currentLength + combinedMsg.Length > RtfLog.MaxLength)
+            if (RtfLog.Lines.Length >= MaxLogLines || RtfLog.TextLength + combinedMsg.Length > RtfLog.MaxLength)
             {
                 RtfLog.Clear();
             }
+            var currentLength = RtfLog.TextLength;
             RtfLog.AppendText(combinedMsg + "\n");
             // The entry was appended at the old end, so its colour range starts at the pre-append
             // length. For example, with 120 characters already present and a 30-character entry,
@@ -197,13 +197,10 @@ namespace Witness.Canary.Client
             }
 
             // Clear log if it gets too long, for performance reasons.
-            var currentLength = RtfMessageLog.TextLength;
-            // Clearing here means currentLength below is stale (non-zero) while the box is empty.
-            // The colouring then starts past the new text, so the first line after a clear keeps
-            // the default colour.
-            if (RtfMessageLog.Lines.Length >= MaxLogLines || currentLength + msg.Length >= RtfMessageLog.MaxLength) {
+            if (RtfMessageLog.Lines.Length >= MaxLogLines || RtfMessageLog.TextLength + msg.Length >= RtfMessageLog.MaxLength) {
                 RtfMessageLog.Clear();
             }
+            var currentLength = RtfMessageLog.TextLength;
             // Each entry ends in "\n\r", so every message adds more than one line to Lines and
             // reaches MaxLogLines sooner.
             RtfMessageLog.AppendText(msg + "\n\r");
