@@ -81,12 +81,15 @@ namespace Witness.Canary.Common.Connections
         private void ReadPort()
         {
             var received = new StringBuilder();
-            var chars = new char[256];
+            var bytes = new byte[256];
             while (_reading)
             {
                 try
                 {
-                    received.Append(chars, 0, _port.Read(chars, 0, chars.Length));
+                    // Mono's Read(char[]) waits to fill the whole buffer and drops what it read when
+                    // it times out; the stream gives what has arrived.
+                    var count = _port.BaseStream.Read(bytes, 0, bytes.Length);
+                    received.Append(_port.Encoding.GetString(bytes, 0, count));
                 }
                 catch (TimeoutException)
                 {

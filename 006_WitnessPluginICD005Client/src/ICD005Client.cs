@@ -46,12 +46,12 @@ namespace Witness.Plugin.ICD005Client
             // at the next Connect.
             _serialInterface = new SerialInterface(new SerialComms(_settings.COMPort, _settings.Baud));
 
+            _serialInterface.NewMessage += NewSerialMessageHandler;
+            _serialInterface.OnIOError += SerialIOErrorHandler;
+
             // The connect result is only logged: on failure the handlers are still attached and
             // base.Connect still runs.
             ReportMessage("Serial interface on " + _settings.COMPort + (_serialInterface.Connect() ? " started successfully." : " failed to start."), LogLevel.Info);
-
-            _serialInterface.NewMessage += NewSerialMessageHandler;
-            _serialInterface.OnIOError += SerialIOErrorHandler;
             base.Connect();
         }
 
