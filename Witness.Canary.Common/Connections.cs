@@ -25,6 +25,7 @@ namespace Witness.Canary.Common.Connections
         private const char MessageEnd = '$';
         private readonly SerialComms _port;
         private volatile bool _reading;
+        private Thread _reader;
 
         public SerialInterface(SerialComms port)
         {
@@ -47,13 +48,17 @@ namespace Witness.Canary.Common.Connections
                 return false;
             }
             _reading = true;
-            new Thread(ReadPort) { IsBackground = true, Name = "ReadSerialData" }.Start();
+            _reader = new Thread(ReadPort) { IsBackground = true, Name = "ReadSerialData" };
+            _reader.Start();
             return true;
         }
 
         public void Disconnect()
         {
             _reading = false;
+            // The reader ends (within ReadTimeout) before the port closes, so it never reads from a
+            // descriptor that the next port has been given.
+            _reader?.Join();
             try
             {
                 if (_port.IsOpen) _port.Close();
