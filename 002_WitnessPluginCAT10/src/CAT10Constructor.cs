@@ -321,7 +321,7 @@ namespace Witness.Plugin.CAT10
             // Coasting bits are raised together; when cohTerminated is set the extension bit is
             // true so a second byte follows.
             var cohTerminated = coasts > 1 || !coasting && coasts > 0;
-            var terminationCondition = status == TrackStatus.New || status == TrackStatus.Deleted;
+            var terminationCondition = status == TrackStatus.New || status == TrackStatus.Deleted || status == TrackStatus.Dead;
 
 
             var b = new List<byte>
