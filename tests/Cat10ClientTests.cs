@@ -1,15 +1,10 @@
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using Witness.Canary.Client;
-using Witness.Canary.Common.Interfaces;
 using Witness.Framework.Interfaces.Enums;
-using Witness.Framework.Interfaces.EventArgs;
 using Witness.Plugin.CAT10;
 using Xunit;
 
@@ -19,25 +14,16 @@ namespace Witness.Tests
     /// CAT10Client loaded by CanaryClientPluginServer as the client loads it, connected on
     /// loopback broadcast with SIC 3.
     /// </summary>
-    public class Cat10ClientTests : IDisposable
+    public class Cat10ClientTests : ClientPluginTest
     {
         private const int Port = 41201;
-        private readonly CanaryClientPluginServer _server = new CanaryClientPluginServer();
-        private readonly List<string> _messages = new List<string>();
-        private readonly BlockingCollection<OnMessageDataEventArgs> _data = new BlockingCollection<OnMessageDataEventArgs>();
-        private readonly UdpClient _peer = new UdpClient();
-        private readonly ICanaryClientPlugin _plugin;
+        private readonly UdpClient _peer;
 
-        public Cat10ClientTests()
+        public Cat10ClientTests() : base("CAT10Client")
         {
-            _server.OnReportMessage += (s, e) => { lock (_messages) _messages.Add(e.Message); };
-            _server.OnNewDataMessage += (s, e) => _data.Add(e);
-            _server.LoadModules();
-            _plugin = _server.StartModule("CAT10Client");
-
             // The settings are typed into the plug-in's settings control, whose bindings work once
             // it is created (as in the window). Never connect on the default group address.
-            var settings = (Control)_plugin.SettingsControl;
+            var settings = (Control)Plugin.SettingsControl;
             settings.CreateControl();
             foreach (var field in new[] { "TxtIPAddress=127.255.255.255", "TxtPort=" + Port, "TxtSic=3" })
             {
@@ -46,21 +32,18 @@ namespace Witness.Tests
                 Assert.True(box.DataBindings["Text"].IsBinding);
                 box.DataBindings["Text"].WriteValue();
             }
-            _plugin.Connect();
+            Plugin.Connect();
 
-            _peer.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            _peer.EnableBroadcast = true;
-            _peer.Client.Bind(new IPEndPoint(IPAddress.Any, Port));
-            _peer.Client.ReceiveTimeout = 3000;
+            _peer = Cat10TestHost.BroadcastPeer(Port);
         }
 
         [Fact]
         public void SentTrackReportIsDecodedToTheSameValues()
         {
-            var text = _plugin.GetMessageData("Track Report");
+            var text = Plugin.GetMessageData("Track Report");
             var sent = XElement.Parse(text);
 
-            Assert.True(_plugin.SendMessage(text));
+            Assert.True(Plugin.SendMessage(text));
 
             var sender = new IPEndPoint(IPAddress.Any, 0);
             Assert.True(new CAT10Interperter(new Cat10TestHost(9)).AttemptToReadCat10(_peer.Receive(ref sender), out var tracks));
@@ -86,11 +69,7 @@ namespace Witness.Tests
 
             _peer.Send(message, message.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), Port));
 
-            for (var end = DateTime.UtcNow.AddSeconds(3); ;)
-            {
-                Assert.True(_data.TryTake(out var data, end - DateTime.UtcNow));
-                if (data.Text.Contains(text)) { Assert.Equal(type, data.MessageType); break; }
-            }
+            Assert.Equal(type, Next(Data, d => d.Text.Contains(text)).MessageType);
         }
 
         [Theory]
@@ -98,13 +77,13 @@ namespace Witness.Tests
         [InlineData("Track")]
         public void BadTrackTextIsNotSent(string text)
         {
-            Assert.False(_plugin.SendMessage(text));
-            lock (_messages) Assert.Contains(_messages, m => m.StartsWith("Error creating Cat10 message: "));
+            Assert.False(Plugin.SendMessage(text));
+            Assert.Contains(Messages, m => m.StartsWith("Error creating Cat10 message: "));
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _server.StopModule(_plugin);
+            base.Dispose();
             _peer.Close();
         }
     }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Witness.Framework.Interfaces;
 using Witness.Framework.Interfaces.Common;
 using Witness.Framework.Interfaces.Enums;
@@ -38,6 +40,17 @@ namespace Witness.Tests
                 GeoCoordinates = new Coordinates { Latitude = lat * Math.PI / 180, Longitude = lon * Math.PI / 180 },
                 SpeedMps = speed, DirectionRad = heading * Math.PI / 180, Strength = strength, IsCoasting = coasting
             };
+        }
+
+        /// <summary>A socket that hears the loopback broadcasts on the port, beside the plug-in.</summary>
+        public static UdpClient BroadcastPeer(int port)
+        {
+            var peer = new UdpClient();
+            peer.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            peer.EnableBroadcast = true;
+            peer.Client.Bind(new IPEndPoint(IPAddress.Any, port));
+            peer.Client.ReceiveTimeout = 3000;
+            return peer;
         }
 
         public static byte[] Report(int sic, TrackBase track)

@@ -28,7 +28,7 @@ namespace Witness.Tests
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "cat10-" + Guid.NewGuid());
         private readonly List<string> _messages = new List<string>();
         private readonly BlockingCollection<ITrack> _handedOver = new BlockingCollection<ITrack>();
-        private readonly UdpClient _peer = new UdpClient();
+        private readonly UdpClient _peer = Cat10TestHost.BroadcastPeer(Port);
         private ICanaryPlugin _plugin;
 
         public class Parameter : IPluginParameter
@@ -43,14 +43,6 @@ namespace Witness.Tests
         public void SendTrack(ITrack track)
         {
             _handedOver.Add(track);
-        }
-
-        public Cat10ServerTests()
-        {
-            _peer.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            _peer.EnableBroadcast = true;
-            _peer.Client.Bind(new IPEndPoint(IPAddress.Any, Port));
-            _peer.Client.ReceiveTimeout = 3000;
         }
 
         private void StartPlugin(bool bufferTracks = false)

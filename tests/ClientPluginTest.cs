@@ -32,7 +32,7 @@ namespace Witness.Tests
             Plugin.OnConnectionStateChanged += (s, e) => States.Add(e.State);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Server.StopModule(Plugin);
         }
