@@ -130,14 +130,9 @@ namespace Witness.Stubs.IcdPeer
 
         private static string ReadIcd001(Stream stream)
         {
-            var header = ReadExactly(stream, ICDMessage.HeaderLength);
-            var length = new ICDMessage(header).MessageLength;
-            var data = new byte[ICDMessage.HeaderLength + length];
-            header.CopyTo(data, 0);
-            ReadExactly(stream, length).CopyTo(data, ICDMessage.HeaderLength);
-            var message = new ICDMessage(data);
-            return string.Format("Received {0} ({1} bytes): {2}", message.MessageType, message.MessageLength,
-                                 Encoding.UTF8.GetString(message.Message));
+            var header = new ICDMessage(ReadExactly(stream, ICDMessage.HeaderLength));
+            return string.Format("Received {0} ({1} bytes): {2}", header.MessageType, header.MessageLength,
+                                 Encoding.UTF8.GetString(ReadExactly(stream, header.MessageLength)));
         }
 
         private static string ReadIcd002(Stream stream)
