@@ -93,6 +93,17 @@ namespace Witness.Tests
             Assert.Equal(coasting, track.IsCoasting);
         }
 
+        [Fact]
+        public void GroundSpeedIsSentInUnitsOfTwoToTheMinus14NauticalMilesPerSecond()
+        {
+            // 1852 m/s is 1 NM/s, 2^14 units. Header 3, FSPEC 4, source 2, message type 1,
+            // descriptor 1, time 3, WGS 8, polar and Cartesian position 4 each: the item is at 30.
+            var message = Cat10TestHost.Report(2, Cat10TestHost.Track(7, 10, 20, speed: 1852, heading: 0));
+
+            Assert.Equal(new byte[] { 0x40, 0, 0, 0 }, message.Skip(30).Take(4));
+            Assert.Equal(1852, Read(message).Single().SpeedMps, 6);
+        }
+
         [Theory]
         [InlineData(0x80)]
         [InlineData(0x40)]

@@ -185,7 +185,7 @@ namespace Witness.Canary.Client
                     BeginInvoke(new Action<string, MessageDataType>(LogDataMsg), msg, msgType);
                 } catch (OutOfMemoryException exc) {
                     LogMsg(exc.Message, LogLevel.Critical);
-                    RtfMessageLog.Clear();
+                    BeginInvoke(new Action(RtfMessageLog.Clear));
                 }
                 return;
             }

@@ -161,7 +161,7 @@ namespace Witness.Plugin.CAT10
 
             // When both sending and listening are on, StopUdpClient runs twice. The IsRunning
             // check makes the second call return at once.
-            if (Config != null && Config.SendCAT10)
+            if (Config != null && Config.SendCAT10 && CanaryPluginServer != null)
             {
                 CanaryPluginServer.OnNewTrack -= NewTrackHandler;
                 StopUdpClient();

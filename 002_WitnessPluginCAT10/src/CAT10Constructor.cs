@@ -221,15 +221,15 @@ namespace Witness.Plugin.CAT10
 
             ushort ground;
 
-            // Speed is in metres per second divided by 1852, then scaled by 2^13; the result
+            // Speed is in metres per second divided by 1852, then scaled by 2^14; the result
             // saturates at 65535.
-            if (((speed / 1852.0) * Math.Pow(2.0, 13.0)) > 65535)
+            if (((speed / 1852.0) * Math.Pow(2.0, 14.0)) > 65535)
             {
                 ground = 65535;
             }
             else
             {
-                ground = (ushort)((speed / 1852.0) * Math.Pow(2.0, 13.0));
+                ground = (ushort)((speed / 1852.0) * Math.Pow(2.0, 14.0));
             }
 
             //360/(2^16) deg per lsb

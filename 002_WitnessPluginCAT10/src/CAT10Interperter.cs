@@ -326,7 +326,7 @@ namespace Witness.Plugin.CAT10
         throw new Exception("Time of day should be within 24 hours");
       }
 
-      var dateTime = DateTime.UtcNow.Date.Add(milliSecondsAfterMidnight);
+      var dateTime = clock.UtcNow.Date.Add(milliSecondsAfterMidnight);
       // A time late in the day read just after midnight belongs to the previous day, so the date
       // is moved back one day.
       if (dateTime.Hour >= 23)
@@ -459,9 +459,9 @@ namespace Witness.Plugin.CAT10
       var encodedGroundSpeed = (UInt16)(messageBytes[readIndex] << 8 | messageBytes[readIndex + 1]);
       var encodedHeading =
         (UInt16)(messageBytes[readIndex + 2] << 8 | messageBytes[readIndex + 3]);
-      // Speed uses 2^-13 nautical miles per second per unit times 1852 metres, e.g. 8192 gives
+      // Speed uses 2^-14 nautical miles per second per unit times 1852 metres, e.g. 16384 gives
       // 1852 m/s.
-      track.SpeedMps = encodedGroundSpeed / Math.Pow(2, 13) * 1852;
+      track.SpeedMps = encodedGroundSpeed / Math.Pow(2, 14) * 1852;
       track.DirectionRad = encodedHeading / Math.Pow(2, 16) * Math.PI * 2;
       track.DirectionDegrees = encodedHeading / Math.Pow(2, 16) * 360;
       readIndex += 4;

@@ -299,6 +299,10 @@ namespace Witness.Plugin.ICD001Client
             }
             catch (Exception e)
             {
+                if (_tcpClient != null)
+                {
+                    _tcpClient.Close();
+                }
                 ReportMessage("Client connection failed: " + e.Message, LogLevel.Verbose);
                 SetConnectionState(ConnectionState.Disconnected);
             }
@@ -347,9 +351,15 @@ namespace Witness.Plugin.ICD001Client
                 try
                 {
                     var headerData = new byte[ICDMessage.HeaderLength]; //Read header.
-                    // A zero read means the peer closed the connection, so the loop ends and the
-                    // link is torn down below.
-                    if (_tcpStream.Read(headerData, 0, ICDMessage.HeaderLength) == 0)
+                    // The header can arrive over several reads. A zero read means the peer closed
+                    // the connection, so the loop ends and the link is torn down below.
+                    int headerRead = 0, count;
+                    while (headerRead < ICDMessage.HeaderLength &&
+                           (count = _tcpStream.Read(headerData, headerRead, ICDMessage.HeaderLength - headerRead)) > 0)
+                    {
+                        headerRead += count;
+                    }
+                    if (headerRead < ICDMessage.HeaderLength)
                     {
                         break;
                     }

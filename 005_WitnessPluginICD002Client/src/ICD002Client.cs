@@ -98,10 +98,12 @@ namespace Witness.Plugin.ICD002Client
             if (string.IsNullOrEmpty(this._settings.IPAddress))
             {
                 this.ReportMessage("IP address appears to be invalid: " + this._settings.IPAddress, LogLevel.Error);
+                return;
             }
             if (this._settings.Port < 1)
             {
                 this.ReportMessage("The TCP port appears to be invalid: " + this._settings.Port, LogLevel.Error);
+                return;
             }
 
             /* Connect to the remote host */
@@ -230,6 +232,10 @@ namespace Witness.Plugin.ICD002Client
             }
             catch (Exception e)
             {
+                if (this._tcpClient != null)
+                {
+                    this._tcpClient.Close();
+                }
                 this.ReportMessage("Client connection failed: " + e.Message, LogLevel.Error);
                 this.SetConnectionState(ConnectionState.Disconnected);
             }
