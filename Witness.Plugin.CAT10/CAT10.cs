@@ -180,11 +180,11 @@ namespace Witness.Plugin.CAT10
 
         #endregion
 
-        #region UdpCient
+        #region UdpClient
 
         private void OnUdpMessageHandler(object sender, OnTextMessageEventArgs e)
         {
-            ReportMessage(string.Format("UDP Server message: {0}", e.Message), e.MessageLogLevel);
+            ReportMessage(string.Format(UdpServerError, e.Message), e.MessageLogLevel);
         }
 
         private void StartUdpClient()
@@ -351,7 +351,7 @@ namespace Witness.Plugin.CAT10
                 {
                     var message = _cat10Constructor.BuildTrackMessage(ref expiredTracks);
                     _udpClient.SendData(new RawMessageData(message.ToArray()));
-                    ReportMessage(this, string.Format(SendingCat10Expired), LogLevel.Info);
+                    ReportMessage(this, SendingCat10Expired, LogLevel.Info);
                 }
             }
             catch (Exception ex)
@@ -369,7 +369,7 @@ namespace Witness.Plugin.CAT10
             {
                 var message = _cat10Constructor.BuildStatusMessage();
                 _udpClient.SendData(new RawMessageData(message.ToArray()));
-                ReportMessage(this, string.Format(SendingCat10Status), LogLevel.Info);
+                ReportMessage(this, SendingCat10Status, LogLevel.Info);
             }
             catch (Exception ex)
             {

@@ -86,7 +86,7 @@ namespace Witness.Plugin.CAT10
                     return true;
                 case 2://Message Type                                               1 byte
                     // Message type 1 marks a target report; status messages use 3.
-                    trackMessage.Add(Convert.ToByte(1));//Always 1, since these are target reports.
+                    trackMessage.Add(1);//Always 1, since these are target reports.
                     return true;
                 case 3://Target Report Descriptor                                   1+ bytes
                     trackMessage.AddRange(GetTargetReportDescriptorBytes(track.ClassificationType));
@@ -144,12 +144,11 @@ namespace Witness.Plugin.CAT10
             // would not fit the ushort cast.
             var azimuth = (ushort)(new Vector3 { X = 0, Y = 0, Z = 0 }.AngleTo(position) / (360 / Math.Pow(2, 16)));
 
-            var returns = new List<byte>
+            return new List<byte>
             {
                 (byte)((range >> 8) & 0xFF), (byte)(range & 0xFF),
                 (byte)((azimuth >> 8) & 0xFF), (byte)(azimuth & 0xFF)
             };
-            return returns;
         }
 
         internal static IEnumerable<byte> GetPositionCartesianBytes(Vector3 position)
@@ -193,12 +192,11 @@ namespace Witness.Plugin.CAT10
             }
 
             
-            var returns = new List<byte>
+            return new List<byte>
             {
                 (byte)((longitudinal >> 8) & 0xFF), (byte)(longitudinal & 0xFF),
                 (byte)((lateral >> 8) & 0xFF), (byte)(lateral & 0xFF)
             };
-            return returns;
         }
 
         internal static IEnumerable<byte> GetTrackVelocityPolarBytes(double speed, double direction)
@@ -235,12 +233,11 @@ namespace Witness.Plugin.CAT10
             //360/(2^16) deg per lsb
             var heading = (ushort)((direction / (2 * Math.PI)) * Math.Pow(2.0, 16.0));
 
-            var returns = new List<byte>
+            return new List<byte>
             {
                 (byte)((ground >> 8) & 0xFF), (byte)(ground & 0xFF),
                 (byte)((heading >> 8) & 0xFF), (byte)(heading & 0xFF)
             };
-            return returns;
         }
 
         /// <summary>
@@ -279,10 +276,9 @@ namespace Witness.Plugin.CAT10
             // One lsb is 180/2^31 degrees, i.e. 45/2^29; 45 degrees gives 2^29.
             var lonr = (int)(longitude * Math.Pow(2, 29) / 45);
 
-            var returns = new List<byte>{
+            return new List<byte>{
                  (byte)((latr >> 24) & 0xFF), (byte)((latr >> 16) & 0xFF), (byte)((latr >> 8) & 0xFF), (byte)(latr & 0xFF),
                  (byte)((lonr >> 24) & 0xFF), (byte)((lonr >> 16) & 0xFF), (byte)((lonr >> 8) & 0xFF), (byte)(lonr & 0xFF) };
-            return returns;
         }
 
         internal static IEnumerable<byte> GetTrackVelocityVectorBytes(double speed, double direction)
@@ -297,11 +293,10 @@ namespace Witness.Plugin.CAT10
             var x = (short)(lsbConversion * Math.Sin(direction) * speed);
             var y = (short)(lsbConversion * Math.Cos(direction) * speed);
 
-            var returns = new List<byte>{
+            return new List<byte>{
                 (byte)((x >> 8) & 0xFF), (byte)(x & 0xFF),
                 (byte)((y >> 8) & 0xFF), (byte)(y & 0xFF)
             };
-            return returns;
         }
 
         private static IEnumerable<byte> GetTrackNumberBytes(int trackNum)
@@ -310,10 +305,9 @@ namespace Witness.Plugin.CAT10
             // a number, and a negative id stays negative.
             trackNum %= 4096;
 
-            var returns = new List<byte>{
+            return new List<byte>{
                 (byte)((trackNum >> 8) & 0xFF), (byte)(trackNum & 0xFF)
             };
-            return returns;
         }
 
         internal static IEnumerable<byte> GetTrackStatusBytes(bool coasting, TrackStatus status, int coasts)
@@ -324,7 +318,7 @@ namespace Witness.Plugin.CAT10
             var terminationCondition = status == TrackStatus.New || status == TrackStatus.Deleted || status == TrackStatus.Dead;
 
 
-            var b = new List<byte>
+            var statusBytes = new List<byte>
             {
                 Cat10Utilities.BitsToByte(new List<bool>
                 {false, terminationCondition, coasting, coasting, false, false, false, cohTerminated})
@@ -332,9 +326,9 @@ namespace Witness.Plugin.CAT10
 
             if (cohTerminated)
             {
-                b.Add(Cat10Utilities.BitsToByte(new List<bool> { false, false, true, true, false, false, false, false }));
+                statusBytes.Add(Cat10Utilities.BitsToByte(new List<bool> { false, false, true, true, false, false, false, false }));
             }
-            return b;
+            return statusBytes;
         }
 
         /// <summary>
@@ -344,29 +338,27 @@ namespace Witness.Plugin.CAT10
         internal static IEnumerable<byte> GetTargetIdentificationBytes(int trackNum)
         {
             //IE. Track number 3255495 ->
-            var tn = trackNum.ToString(); //3255495
+            var trackNumText = trackNum.ToString(); //3255495
 
             //As we can only send 8 characters of track number, only deal with the least significant characters the target has
-            if (tn.Length > 8) { tn = tn.Substring(tn.Length - 8, 8); }
+            if (trackNumText.Length > 8) { trackNumText = trackNumText.Substring(trackNumText.Length - 8, 8); }
 
             //Since we can't send ascii characters, we need 6 bit encode them so they are 6 bit readable
-            var lf = new List<bool>();
-            foreach (var ch in tn.ToCharArray())
+            var bits = new List<bool>();
+            foreach (var ch in trackNumText.ToCharArray())
             {
-                lf.AddRange(Cat10Utilities.Icao6BitEncoder(ch));
+                bits.AddRange(Cat10Utilities.Icao6BitEncoder(ch));
             }
             //Pad the encoded characters to 48 bits
-            while (lf.Count < 48) { lf.Add(false); }
+            while (bits.Count < 48) { bits.Add(false); }
 
 
             //First byte carries the STI bits, followed by 6 bytes holding the 48 character bits.
-            var returns = new List<byte>
+            return new List<byte>
             { Cat10Utilities.BitsToByte(new List<bool>{false, true, false, false, false, false, false, false}), //STI = 1 (track number)
-                Cat10Utilities.BitsToByte(lf.GetRange(0, 8)), Cat10Utilities.BitsToByte(lf.GetRange(8, 8)), //24 (3*8) bits TCN (this is the characters)
-                Cat10Utilities.BitsToByte(lf.GetRange(16, 8)), Cat10Utilities.BitsToByte(lf.GetRange(24, 8)), 
-                Cat10Utilities.BitsToByte(lf.GetRange(32, 8)), Cat10Utilities.BitsToByte(lf.GetRange(40, 8)) }; //24 (3*8) bits TCN
-
-            return returns;
+                Cat10Utilities.BitsToByte(bits.GetRange(0, 8)), Cat10Utilities.BitsToByte(bits.GetRange(8, 8)), //24 (3*8) bits TCN (this is the characters)
+                Cat10Utilities.BitsToByte(bits.GetRange(16, 8)), Cat10Utilities.BitsToByte(bits.GetRange(24, 8)), 
+                Cat10Utilities.BitsToByte(bits.GetRange(32, 8)), Cat10Utilities.BitsToByte(bits.GetRange(40, 8)) }; //24 (3*8) bits TCN
         }
 
         internal static IEnumerable<byte> GetAmplitudeBytes(uint signalStrength)
@@ -374,11 +366,9 @@ namespace Witness.Plugin.CAT10
             // Strength saturates at 255 so the single byte conversion cannot overflow.
             if (signalStrength > 255){ signalStrength = 255;}
 
-            var returns = new List<byte>{
+            return new List<byte>{
                 Convert.ToByte(signalStrength)
             };
-
-            return returns;
         }
 
 
@@ -419,7 +409,7 @@ namespace Witness.Plugin.CAT10
                     statusMessage.AddRange(GetDataSourceIdentifierBytes());
                     return true;
                 case 2://Message Type 3 (periodic status see 5.1.2.1.4 for other types)  1 byte
-                    statusMessage.Add(Convert.ToByte(3));
+                    statusMessage.Add(3);
                     return true;
                 case 4://Time Of Day                                                3 bytes
                     statusMessage.AddRange(GetTimeOfDayBytes());
@@ -460,11 +450,10 @@ namespace Witness.Plugin.CAT10
                 throw new Exception("Config SIC value out of range. Should be 0 -> 255");
             }
 
-            var returns = new List<byte>
+            return new List<byte>
             {
-                Convert.ToByte(0), Convert.ToByte(_hostPlugin.Config.SystemIdentificationCode)
+                0, Convert.ToByte(_hostPlugin.Config.SystemIdentificationCode)
             };
-            return returns;
         }
 
         /// <summary>
@@ -478,7 +467,7 @@ namespace Witness.Plugin.CAT10
             {
                 throw new Exception("FSPEC generation failed - message has no content?");
             }
-            var atmp = new List<byte>();
+            var fspec = new List<byte>();
             for (var i = 0; i < 4; i++)
             {
                 if (frns.Count <= i * 7)
@@ -494,9 +483,9 @@ namespace Witness.Plugin.CAT10
                 var frn = frns.GetRange(i * 7, 7);
                 frn.Add((frns.Count > ((i + 1) * 7)));
 
-                atmp.Add(Cat10Utilities.BitsToByte(frn));
+                fspec.Add(Cat10Utilities.BitsToByte(frn));
             }
-            return atmp;
+            return fspec;
         }
 
         /// <summary>
@@ -508,15 +497,13 @@ namespace Witness.Plugin.CAT10
             var curTime = DateTime.UtcNow.TimeOfDay;
 
             //Seconds since last midnight * 128 (L.S.B = 1/128s)
-            var timeInSeconds = (UInt32)(curTime.TotalSeconds * 128);
+            var encodedTime = (UInt32)(curTime.TotalSeconds * 128);
 
 
-            var atmp = new List<byte>
+            return new List<byte>
             {
-                (byte)((timeInSeconds >> 16) & 0xFF), (byte)((timeInSeconds >> 8) & 0xFF), (byte)(timeInSeconds & 0xFF),
+                (byte)((encodedTime >> 16) & 0xFF), (byte)((encodedTime >> 8) & 0xFF), (byte)(encodedTime & 0xFF),
             };
-
-            return atmp;
         }
     }
 }

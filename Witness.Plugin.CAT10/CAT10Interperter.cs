@@ -38,7 +38,7 @@ namespace Witness.Plugin.CAT10
     internal const String FspecException = "FSPEC read error.";
     private const String CartesianVelocityException = "Insufficient cartesian velocity segment size";
     private const String PolarVelocityException = "Insufficient polar velocity segment size";
-    private const String CatersianCoordinateException = "Insufficient catersian coordinate segment size";
+    private const String CartesianCoordinateException = "Insufficient catersian coordinate segment size";
 
     internal const String DiscardNoPos = "Discarding CAT-10 track message with no position.";
     internal const String IgnoreTest = "Ignoring CAT-10 provisional or test message.";
@@ -307,9 +307,9 @@ namespace Witness.Plugin.CAT10
     private static bool ReadMessageType(Byte[] messageBytes, ref int readIndex)
     {
 
-      var testTrackBit = messageBytes[readIndex] == 1;
+      var isTargetReport = messageBytes[readIndex] == 1;
       readIndex += 1;
-      return testTrackBit;
+      return isTargetReport;
     }
 
     internal static DateTime ReadTimeStamp(Byte[] messageBytes, ref int readIndex, IClock clock)
@@ -320,13 +320,13 @@ namespace Witness.Plugin.CAT10
       }
       uint time = (uint)messageBytes[readIndex] << 16 | (uint)messageBytes[readIndex + 1] << 8 | messageBytes[readIndex + 2];
       // The time is in 1/128 second units, e.g. 128 gives one second after midnight.
-      var milliSecondsAfterMidnight = TimeSpan.FromSeconds(time / 128.0);
-      if (milliSecondsAfterMidnight > TimeSpan.FromDays(1))
+      var timeAfterMidnight = TimeSpan.FromSeconds(time / 128.0);
+      if (timeAfterMidnight > TimeSpan.FromDays(1))
       {
         throw new Exception("Time of day should be within 24 hours");
       }
 
-      var dateTime = clock.UtcNow.Date.Add(milliSecondsAfterMidnight);
+      var dateTime = clock.UtcNow.Date.Add(timeAfterMidnight);
       // A time late in the day read just after midnight belongs to the previous day, so the date
       // is moved back one day.
       if (dateTime.Hour >= 23)
@@ -430,7 +430,7 @@ namespace Witness.Plugin.CAT10
     {
       if (messageBytes.Length < 4)
       {
-        throw new Exception(CatersianCoordinateException);
+        throw new Exception(CartesianCoordinateException);
       }
       Vector3 origin = new Vector3();
       if (_hostPlugin.Config != null && _hostPlugin.Config.CAT10SourcePositions != null)

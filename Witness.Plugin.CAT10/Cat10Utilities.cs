@@ -13,7 +13,7 @@ namespace Witness.Plugin.CAT10
         /// </summary>
         public static byte BitsToByte(this IReadOnlyList<bool> bits)
         {
-            byte returns = 0;
+            byte result = 0;
 
             if (bits.Count != 8)
             {
@@ -22,9 +22,9 @@ namespace Witness.Plugin.CAT10
 
             for (var i = 0; i <= 7; i++)
             {
-                if (bits[i]) { returns |= (byte)(1 << (7 - i)); }
+                if (bits[i]) { result |= (byte)(1 << (7 - i)); }
 
-            } return returns;
+            } return result;
         }
 
         /// <summary>
@@ -33,28 +33,28 @@ namespace Witness.Plugin.CAT10
         /// </summary>
         public static List<bool> Icao6BitEncoder(this char character)
         {
-            int material;
+            int code;
             if ((character >= 'A' && character <= 'Z') || (character >= 'a' && character <= 'z'))
             {
-                material = character % 32;
+                code = character % 32;
             }
             else if (character >= '0' && character <= '9')
             {
-                material = character;
+                code = character;
             }
             else
             {
-                material = 32; //Invalid... repair character not allowed to be sent.
+                code = 32; //Invalid... repair character not allowed to be sent.
             }
 
             //XXX XXXb
-            var atmp = new List<bool>();
+            var bits = new List<bool>();
             for (var i = 0; i <= 5; i++)
             {
-                atmp.Add((material & (1 << (5 - i))) == (1 << (5 - i)));
+                bits.Add((code & (1 << (5 - i))) == (1 << (5 - i)));
             }
 
-            return atmp;
+            return bits;
         }
 
         /// <summary>
@@ -67,20 +67,20 @@ namespace Witness.Plugin.CAT10
             bits.Insert(0, false); bits.Insert(0, false);
 
             var character = Cat10Utilities.BitsToByte(bits);
-            char renderuspacific;
+            char decoded;
 
             //A - Z
-            if (character <= 26 && character > 0){ renderuspacific = Convert.ToChar(character + 64); }
+            if (character <= 26 && character > 0){ decoded = Convert.ToChar(character + 64); }
             //0 - 9
-            else if (character >= 48 && character <= 57){ renderuspacific = Convert.ToChar(character); }
+            else if (character >= 48 && character <= 57){ decoded = Convert.ToChar(character); }
             //Space
-            else if (character == 32) { renderuspacific = Convert.ToChar(character); }
+            else if (character == 32) { decoded = Convert.ToChar(character); }
             //<null>
-            else if (character == 0) { renderuspacific = Convert.ToChar(' '); }
+            else if (character == 0) { decoded = ' '; }
             //Substitute character
-            else { renderuspacific = Convert.ToChar(26); }
+            else { decoded = Convert.ToChar(26); }
 
-            return renderuspacific;
+            return decoded;
         }
 
         public static T[] SubArray<T>(this T[] array, int index)
