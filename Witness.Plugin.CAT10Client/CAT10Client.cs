@@ -63,9 +63,7 @@ namespace Witness.Plugin.CAT10Client
         [ImportingConstructor]
         public CAT10Client(IClientPluginParameter pluginParameter) : base(pluginParameter)
         {
-            _settings = new PluginSettingsViewModel
-            {
-            };
+            _settings = new PluginSettingsViewModel();
             _udpClient = new UDPClientServer();
             // These are the names offered to the user, and GetMessageData switches on the same
             // constants.
@@ -200,15 +198,15 @@ namespace Witness.Plugin.CAT10Client
         /// </summary>
         public void ReportLogMessage(string message, LogLevel loglevel = LogLevel.Debug)
         {
-            // The prefix is the template text before its first '{', here "CAT-10 status received
-            // from: ". It must match the text the caller formats.
-            if (message.StartsWith("CAT-10 status received from: {0},{1} status: {2}".Substring(0, "CAT-10 status received from: {0},{1} status: {2}".IndexOf("{", StringComparison.Ordinal))))
+            // The prefix is the interpreter's template text before its first '{', here "CAT-10
+            // status received from: ".
+            if (message.StartsWith(CAT10Interperter.StatusReceived.Substring(0, CAT10Interperter.StatusReceived.IndexOf("{", StringComparison.Ordinal))))
             {
                 ReportIncomingData(message, MessageDataType.Alarm);
                 return;
             }
 
-            if (message.StartsWith("CAT-10 track received from: {0},{1} Track: {2}".Substring(0, "CAT-10 track received from: {0},{1} Track: {2}".IndexOf("{", StringComparison.Ordinal))))
+            if (message.StartsWith(CAT10Interperter.TrackReceived.Substring(0, CAT10Interperter.TrackReceived.IndexOf("{", StringComparison.Ordinal))))
             {
                 ReportIncomingData(message, MessageDataType.Track);
                 return;
@@ -358,7 +356,7 @@ namespace Witness.Plugin.CAT10Client
             XDocument doc = XDocument.Parse(data);
             List<ITrack> tracks = new List<ITrack>(doc.Descendants("Track").Select(c =>
             {
-                var track = new TrackBase()
+                return new TrackBase()
                 {
                     ClassificationType = (ClassificationTypes)Enum.Parse(typeof(ClassificationTypes), (string)c.Attribute("Classification")),
                     GeoCoordinates = new Coordinates()
@@ -379,11 +377,9 @@ namespace Witness.Plugin.CAT10Client
                     Strength = (uint)c.Attribute("Strength"),
                     Status = (TrackStatus)Enum.Parse(typeof(TrackStatus), (string)c.Attribute("Status")),
                 };
-                return track;
             }));
 
-            var packet = _cat10Constructor.BuildTrackMessage(ref tracks);
-            return packet;
+            return _cat10Constructor.BuildTrackMessage(ref tracks);
         }
     }
 }
