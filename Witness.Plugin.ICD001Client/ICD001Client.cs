@@ -147,7 +147,7 @@ namespace Witness.Plugin.ICD001Client
                         var trackerCmdMove = new TrackerCommand
                                              {
                                                  CommandType = TrackerCommandType.Move,
-                                                 Payload = new TrackerCommandPayloadMove {}
+                                                 Payload = new TrackerCommandPayloadMove()
                                              };
                         return trackerCmdMove.ToXMLDocumentString();
 
@@ -160,7 +160,7 @@ namespace Witness.Plugin.ICD001Client
                         return trackerCmdHide.ToXMLDocumentString();
 
                     case "Track-Update":
-                        var trackCmdPayloadUpdate = new TrackCommandPayloadUpdate {};
+                        var trackCmdPayloadUpdate = new TrackCommandPayloadUpdate();
                         var trackCmdUpdate = new TrackCommand
                                              {
                                                  MsgTimeStamp = DateTime.Now,
@@ -242,7 +242,7 @@ namespace Witness.Plugin.ICD001Client
                 if (_sendHeartbeat != value)
                 {
                     _sendHeartbeat = value;
-                    if (_sendHeartbeat == true)
+                    if (_sendHeartbeat)
                     {
                         // The interval is read only when activated; later edits take effect at the
                         // next activation. Example: 10000 gives a first beat after 10 s, then
@@ -394,10 +394,9 @@ namespace Witness.Plugin.ICD001Client
                                             remaining -= read;
                                         }
 
-                                        var enc = System.Text.Encoding.UTF8;
                                         // GetBuffer may be longer than the data written, so only
                                         // Length bytes are decoded.
-                                        receivedMsg = enc.GetString(stringData.GetBuffer(), 0, (int) stringData.Length);
+                                        receivedMsg = System.Text.Encoding.UTF8.GetString(stringData.GetBuffer(), 0, (int) stringData.Length);
                                     }
 
                                     if (!string.IsNullOrEmpty(receivedMsg))

@@ -166,8 +166,7 @@ namespace Witness.Plugin.ICD002Client
             try
             {
                 /* Encode the XML string and prepend the length header */
-                Encoding enc = Encoding.UTF8;
-                byte[] bytes = enc.GetBytes(xml);
+                byte[] bytes = Encoding.UTF8.GetBytes(xml);
                 byte[] header = BitConverter.GetBytes(Utility.SwapInt32(bytes.Length));
 
                 byte[] data = new byte[header.Length + bytes.Length];
@@ -282,8 +281,7 @@ namespace Witness.Plugin.ICD002Client
                             }
 
                             /* Convert the byte array to a string */
-                            Encoding enc = Encoding.UTF8;
-                            packet = enc.GetString(received.GetBuffer(), 0, (int)received.Length);
+                            packet = Encoding.UTF8.GetString(received.GetBuffer(), 0, (int)received.Length);
                         }
 
                         if (!string.IsNullOrEmpty(packet))
