@@ -31,37 +31,37 @@ namespace Witness.Plugin.CAT10
 
             // Tracks are only read here; removal waits until after the loop because changing the
             // list while enumerating it would throw.
-            foreach (var i in tracks)
+            foreach (var track in tracks)
             {
                 //For each track, prepare two lists to receive non-unique id information for a message
-                var track = new List<byte>();
+                var trackMessage = new List<byte>();
                 // One flag per FRN, in FRN order; GetFSpecBytes relies on index 0 being FRN 1.
                 var trackFrn = new List<bool>();
 
                 //There is a total of 24 FRNs, build each block if they aren't 0.
                 for (var counter = 1; counter <= 24; counter++)
                 {
-                    trackFrn.Add(TrackBlockBuilder(counter, i, ref track));
+                    trackFrn.Add(TrackBlockBuilder(counter, track, ref trackMessage));
                 }
 
                 //Properly construct both fspec and processed track information:
                 //        HEADER + PADDING BYTES + 2 bytes is the most we can squeeze into a datagram
-                if (message.Count + track.Count <= 65503)
+                if (message.Count + trackMessage.Count <= 65503)
                 {
                     // The FSPEC must precede its fields, and only tracks that fit are written, so
                     // a track too large stays in the list for the next message.
                     message.AddRange(GetFSpecBytes(trackFrn));
-                    message.AddRange(track);
-                    usedTracks.Add(i);
+                    message.AddRange(trackMessage);
+                    usedTracks.Add(track);
                 }
             }
 
             //Remove all tracks that were used...
-            foreach (var i in usedTracks)
+            foreach (var track in usedTracks)
             {
                 // Tracks left in the list after this are the ones that did not fit; the caller can
                 // send them in a further message.
-                tracks.Remove(i);
+                tracks.Remove(track);
             }
 
             //Update header and return message...
